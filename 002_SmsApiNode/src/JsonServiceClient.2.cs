@@ -17,9 +17,6 @@ namespace SmsApiNode
 {
   public partial class JsonServiceClient
   {
-    public string BaseUri { get; set; }
-    public string authorization { get; set; }
-    private int timeOut;
     public CancelResponse cancel(string apiRequest) {
       var response = new CancelResponse();
       // Err is created up front so that every failure path can fill it; only the success branch

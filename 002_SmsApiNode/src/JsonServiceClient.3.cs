@@ -27,7 +27,6 @@ namespace SmsApiNode
         /// The endpoint path is appended with no separator, so this must end with a slash.
         /// </summary>
         public string BaseUri { get; set; }
-        private int timeOut;
         public GetSendersResponse getSenders()
         {
 

@@ -16,14 +16,10 @@ namespace SmsApiNode
 {
 	public partial class JsonServiceClient
 	{
-		public string BaseUri { get; set; }
-
-		public string authorization { get; set; }
-
 		/// <summary>
 		/// Used as the request timeout, in milliseconds.
 		/// </summary>
-		int timeOut;
+		int timeOut = 30000;
 
 		public GetGatewaysResponse getGateways()
 		{

@@ -16,13 +16,6 @@ namespace SmsApiNode
 {
   public partial class JsonServiceClient
     {
-        public string BaseUri { get; set; }
-        /// <summary>
-        /// Sent after "Basic " without further encoding, so it must already hold the encoded
-        /// credentials.
-        /// </summary>
-        public String authorization { get; set; }
-        private int timeOut;
         public Operations.GetCreditResponse getCredit()
         {
             Operations.GetCreditResponse response = new Operations.GetCreditResponse();

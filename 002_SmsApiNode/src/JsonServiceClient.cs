@@ -15,11 +15,8 @@ using System.Text.Json;
 
 namespace SmsApiNode
 {
-    public class JsonServiceClient
+    public partial class JsonServiceClient
     {
-        private int timeOut;
-        public string BaseUri { get; set; }
-        public string authorization { get; set; }
 
         /// <summary>
         /// Cancela um lote de SMSs que esteja na fila para envio.

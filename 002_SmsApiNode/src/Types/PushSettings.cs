@@ -1,0 +1,6 @@
+namespace SmsApiNode.Types
+{
+    public class PushSettings
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace SmsApiNode.Types
+{
+    public static class SendingType
+    {
+        public const int NightDelayTimeSending = 0;
+    }
+}

@@ -1,0 +1,7 @@
+namespace SmsApiNode.Types
+{
+    public class SmsCancel
+    {
+        public long id { get; set; }
+    }
+}

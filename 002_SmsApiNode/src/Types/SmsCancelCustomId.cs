@@ -1,0 +1,7 @@
+namespace SmsApiNode.Types
+{
+    public class SmsCancelCustomId
+    {
+        public string customID { get; set; }
+    }
+}

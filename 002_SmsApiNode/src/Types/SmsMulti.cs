@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+
+namespace SmsApiNode.Types
+{
+    public class SmsMulti
+    {
+        public string content { get; set; }
+        public int encoding { get; set; }
+        public List<SmsItem> numbers { get; set; }
+        public string sender { get; set; }
+        public PeriodicSettings periodicSettings { get; set; }
+        public PushSettings pushSettings { get; set; }
+        public string title { get; set; }
+        public int validity { get; set; }
+        public bool commercial { get; set; }
+        public bool skipAhsQuery { get; set; }
+        public int type { get; set; }
+        public string gateway { get; set; }
+        public string sendingDate { get; set; }
+        public int sendingType { get; set; }
+        public string customID { get; set; }
+    }
+}
