@@ -82,7 +82,11 @@ public static class StubServer
             else if (body.TryGetProperty("customIDs", out var customIds) && customIds.ValueKind == JsonValueKind.Array)
                 match = p => customIds.EnumerateArray().Any(i => i.GetString() == p.CustomId);
             else if (Text(body, "startDate") is string start && Text(body, "finishDate") is string finish)
-                match = p => Date(start) <= p.SentAt && p.SentAt <= Date(finish).AddSeconds(59);
+            {
+                // The dates come to the minute, so the finish minute is included whole.
+                DateTime from = Date(start), to = Date(finish).AddSeconds(59);
+                match = p => from <= p.SentAt && p.SentAt <= to;
+            }
             else
                 return Fail(400, "BadRequest", "Başlangıç ve bitiş tarihi yada Paket Id giriniz");
 
