@@ -177,8 +177,7 @@ namespace SmsApiNode
                         }
 
                         // Every other field is required: a missing one throws
-                        // KeyNotFoundException, and a statistics number above 32767 makes GetInt16
-                        // throw. Either ends in the outer catch with status 500.
+                        // KeyNotFoundException, which ends in the outer catch with status 500.
                         var reportItem = new ReportItem
                         {
                             Id = item.GetProperty("id").GetInt64(),
@@ -194,11 +193,11 @@ namespace SmsApiNode
                             ProcessingDate = item.GetProperty("processingDate").GetString(),
                             Statictics = new Statictics
                             {
-                                Total = item.GetProperty("statistics").GetProperty("total").GetInt16(),
-                                Delivered = item.GetProperty("statistics").GetProperty("delivered").GetInt16(),
-                                Undelivered = item.GetProperty("statistics").GetProperty("undelivered").GetInt16(),
-                                Credit = item.GetProperty("statistics").GetProperty("credit").GetInt16(),
-                                RCount = item.GetProperty("statistics").GetProperty("rCount").GetInt16()
+                                Total = item.GetProperty("statistics").GetProperty("total").GetInt32(),
+                                Delivered = item.GetProperty("statistics").GetProperty("delivered").GetInt32(),
+                                Undelivered = item.GetProperty("statistics").GetProperty("undelivered").GetInt32(),
+                                Credit = item.GetProperty("statistics").GetProperty("credit").GetInt32(),
+                                RCount = item.GetProperty("statistics").GetProperty("rCount").GetInt32()
                             }                            
                         };
 

@@ -63,7 +63,7 @@ namespace SmsApiNode.Tests
             var response = messenger.GetCredit();
 
             Assert.Null(response.Err);
-            Assert.Equal(1000, response.Credit); // account.json's starting credit
+            Assert.Equal(100000, response.Credit); // account.json's starting credit
         }
 
         [Fact]
@@ -134,6 +134,19 @@ namespace SmsApiNode.Tests
             Assert.Equal("rapor1", item.CustomId);
             Assert.Equal("BAŞLIK", item.Sender);
             Assert.Equal(1, item.Statictics.Total);
+
+            // A package to more than 32767 numbers still reads, with its full count.
+            var bulkId = messenger.SendMultiSms(new SendMultiSms
+            {
+                Content = "Deneme",
+                Numbers = Enumerable.Range(0, 40000).Select(i => 905330000000L + i).ToList(),
+                Sender = "BAŞLIK",
+                Title = "Test Gönderimi"
+            }).PackageId;
+            var bulk = messenger.GetSmsReport(new GetSmsReport { Ids = new List<long> { bulkId } });
+
+            Assert.Null(bulk.Err);
+            Assert.Equal(40000, Assert.Single(bulk.List).Statictics.Total);
         }
 
         [Fact]
