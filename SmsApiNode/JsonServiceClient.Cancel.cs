@@ -76,7 +76,7 @@ namespace SmsApiNode
                 {
                     response.Err.Status = fullresponse.GetProperty("err").GetProperty("status").GetInt16();
                     response.Err.Code = fullresponse.GetProperty("err").GetProperty("code").GetString();
-                    response.Err.Message = (string)fullresponse.GetProperty("err").GetProperty("message").GetString();
+                    response.Err.Message = fullresponse.GetProperty("err").GetProperty("message").GetString();
                 }
             }
             catch (WebException exw)
@@ -97,7 +97,7 @@ namespace SmsApiNode
                     response.Err.Status = statusCode != null ? (int)statusCode : 500;
 
                     response.Err.Code = fullresponse.GetProperty("err").GetProperty("code").GetString();
-                    response.Err.Message = (string)fullresponse.GetProperty("err").GetProperty("message").GetString();
+                    response.Err.Message = fullresponse.GetProperty("err").GetProperty("message").GetString();
                 }
                 catch(Exception exk)
                 {

@@ -63,7 +63,7 @@ namespace SmsApiNode
         else {
           response.Err.Status = document.GetProperty("err").GetProperty("status").GetInt16();
           response.Err.Code = document.GetProperty("err").GetProperty("code").GetString();
-          response.Err.Message = (string)document.GetProperty("err").GetProperty("message").GetString();
+          response.Err.Message = document.GetProperty("err").GetProperty("message").GetString();
         }
       }
       catch (WebException webException) {
@@ -82,7 +82,7 @@ namespace SmsApiNode
           // HttpWebResponse is available.
           response.Err.Status = statusCode.HasValue ? (int)statusCode : 500;
           response.Err.Code = document.GetProperty("err").GetProperty("code").GetString();
-          response.Err.Message = (string)document.GetProperty("err").GetProperty("message").GetString();
+          response.Err.Message = document.GetProperty("err").GetProperty("message").GetString();
         }
         catch (Exception e) {
           response.Err.Status = 500;

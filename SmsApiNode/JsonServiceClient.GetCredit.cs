@@ -58,7 +58,7 @@ namespace SmsApiNode
                     // A reply lacking "err" throws here and ends in the outer catch as status 500.
                     response.Err.Status = jsResponse.GetProperty("err").GetProperty("status").GetInt16();
                     response.Err.Code = jsResponse.GetProperty("err").GetProperty("code").GetString();
-                    response.Err.Message = (string)jsResponse.GetProperty("err").GetProperty("message").GetString();
+                    response.Err.Message = jsResponse.GetProperty("err").GetProperty("message").GetString();
 
                 }
 
@@ -84,7 +84,7 @@ namespace SmsApiNode
                     // Falls back to 500 when the response is not an HttpWebResponse.
                     response.Err.Status = (int)((webEx.Response as HttpWebResponse )?.StatusCode ?? HttpStatusCode.InternalServerError);
                     response.Err.Code = jsResponseErr.GetProperty("err").GetProperty("code").GetString();
-                    response.Err.Message = (string)jsResponseErr.GetProperty("err").GetProperty("message").GetString();
+                    response.Err.Message = jsResponseErr.GetProperty("err").GetProperty("message").GetString();
 
                 }
                 catch (Exception ex)

@@ -75,9 +75,9 @@ namespace SmsApiNode
 				}
                 else 
 				{
-					response.Err.Status = (int)responseObject.GetProperty("err").GetProperty("status").GetInt16();
-					response.Err.Code = (string)responseObject.GetProperty("err").GetProperty("code").GetString();
-					response.Err.Message = (string)responseObject.GetProperty("err").GetProperty("message").GetString();
+					response.Err.Status = responseObject.GetProperty("err").GetProperty("status").GetInt16();
+					response.Err.Code = responseObject.GetProperty("err").GetProperty("code").GetString();
+					response.Err.Message = responseObject.GetProperty("err").GetProperty("message").GetString();
 				}
 			}
             catch (WebException wEx)
@@ -98,8 +98,8 @@ namespace SmsApiNode
     				HttpStatusCode? statusCode = (wEx.Response as HttpWebResponse)?.StatusCode;
 					// Status comes from the HTTP status line, not the body.
 					response.Err.Status = statusCode.HasValue ? (int)statusCode.Value : 500;
-					response.Err.Code = (string)responseObject.GetProperty("err").GetProperty("code").GetString();
-					response.Err.Message = (string)responseObject.GetProperty("err").GetProperty("message").GetString();
+					response.Err.Code = responseObject.GetProperty("err").GetProperty("code").GetString();
+					response.Err.Message = responseObject.GetProperty("err").GetProperty("message").GetString();
 				}
 				catch (Exception ex) 
 				{

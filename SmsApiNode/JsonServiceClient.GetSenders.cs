@@ -88,7 +88,7 @@ namespace SmsApiNode
                 {
                     _response.Err.Status = myPersons.GetProperty("err").GetProperty("status").GetInt16();
                     _response.Err.Code = myPersons.GetProperty("err").GetProperty("code").GetString();
-                    _response.Err.Message = (string)myPersons.GetProperty("err").GetProperty("message").GetString();
+                    _response.Err.Message = myPersons.GetProperty("err").GetProperty("message").GetString();
                 }
             }
             catch (System.Net.WebException wex)
@@ -111,7 +111,7 @@ namespace SmsApiNode
                     // Falls back to 500 when the response is not an HttpWebResponse.
                     _response.Err.Status = (statusCode != null) ? (int)statusCode : 500;
                     _response.Err.Code = item_err.GetProperty("err").GetProperty("code").GetString();
-                    _response.Err.Message = (string)item_err.GetProperty("err").GetProperty("message").GetString();
+                    _response.Err.Message = item_err.GetProperty("err").GetProperty("message").GetString();
                 }
                 catch (Exception ex)
                 {

@@ -247,7 +247,7 @@ namespace SmsApiNode
                     var statusCode = (w.Response as HttpWebResponse)?.StatusCode;
 
                     // Uses the real HTTP status when one exists, otherwise 500.
-                    response.Err.Status = statusCode != null ? (int)(HttpStatusCode)statusCode : 500;
+                    response.Err.Status = statusCode != null ? (int)statusCode : 500;
                     response.Err.Code = parseError.GetProperty("err").GetProperty("code").GetString();
                     response.Err.Message = parseError.GetProperty("err").GetProperty("message").GetString();
                 }

@@ -113,7 +113,7 @@ namespace SmsApiNode
                     validity = apiRequest.Validity == 0 ? 60 : apiRequest.Validity,
                     commercial = apiRequest.Commercial,
                     skipAhsQuery = apiRequest.SkipAhsQuery,
-                    type = 1,
+                    type = IysSubscriptionType.Sms,
                     gateway = apiRequest.Gateway == null || apiRequest.Gateway.Equals("") ? null : apiRequest.Gateway,
                     sendingDate = (apiRequest.SendingDate != null && DateTime.MinValue < apiRequest.SendingDate) ? ((DateTime)apiRequest.SendingDate).ToString("yyyy-MM-dd HH:mm") : null,
                     sendingType = 2,

@@ -111,7 +111,7 @@ namespace SmsApiNode
                 request.validity = apiRequest.Validity == 0 ? 60 : apiRequest.Validity;
                 request.commercial = apiRequest.Commercial;
                 request.skipAhsQuery = apiRequest.SkipAhsQuery;
-                request.type = 1;
+                request.type = IysSubscriptionType.Sms;
                 // Empty gateway and custom id strings become null rather than empty values.
                 request.gateway = string.IsNullOrEmpty(apiRequest.Gateway) ? null : apiRequest.Gateway;
                 // A sending date is sent only when it is later than DateTime.MinValue, formatted
@@ -158,9 +158,9 @@ namespace SmsApiNode
 
 
                     // The status is read as a 16-bit integer and widened to int.
-                    _response.Err.Status = (int)((dynamic)res.GetProperty("err").GetProperty("status")).GetInt16();
-                    _response.Err.Code = (string)((dynamic)res.GetProperty("err").GetProperty("code")).GetString();
-                    _response.Err.Message = (string)((dynamic)res.GetProperty("err").GetProperty("message")).GetString();
+                    _response.Err.Status = res.GetProperty("err").GetProperty("status").GetInt16();
+                    _response.Err.Code = res.GetProperty("err").GetProperty("code").GetString();
+                    _response.Err.Message = res.GetProperty("err").GetProperty("message").GetString();
 
                 }
             }
@@ -180,8 +180,8 @@ namespace SmsApiNode
                     var httpStatusCode = (webex.Response as HttpWebResponse)?.StatusCode;
                     // The status falls back to 500 when the response is not an HttpWebResponse.
                     _response.Err.Status = (httpStatusCode != null) ? (int)httpStatusCode : 500;
-                    _response.Err.Code = (string)((dynamic)json.GetProperty("err").GetProperty("code")).GetString();
-                    _response.Err.Message = (string)((dynamic)json.GetProperty("err").GetProperty("message")).GetString();
+                    _response.Err.Code = json.GetProperty("err").GetProperty("code").GetString();
+                    _response.Err.Message = json.GetProperty("err").GetProperty("message").GetString();
                 }
                 catch (Exception ex)
                 {

@@ -24,8 +24,6 @@ namespace SmsApiNode
 
             try
             {
-                string data = JsonSerializer.Serialize(apiRequest);
-
                 var model = new OtpSms
                 {
                     number = apiRequest.Number,
@@ -39,7 +37,7 @@ namespace SmsApiNode
                     customID = apiRequest.CustomId == null || apiRequest.CustomId.Equals("") ? null : apiRequest.CustomId
                 };
 
-                data = JsonSerializer.Serialize(model);
+                string data = JsonSerializer.Serialize(model);
 
                 byte[] buffer = Encoding.UTF8.GetBytes(data);
                 var serviceRequest = (HttpWebRequest)WebRequest.Create(BaseUri + "sms/creat-otp");
@@ -78,7 +76,7 @@ namespace SmsApiNode
                     // the last catch and gives status 500.
                     result.Err.Status = response.GetProperty("err").GetProperty("status").GetInt16();
                     result.Err.Code = response.GetProperty("err").GetProperty("code").GetString();
-                    result.Err.Message = (string)response.GetProperty("err").GetProperty("message").GetString();
+                    result.Err.Message = response.GetProperty("err").GetProperty("message").GetString();
                 }
             }
             catch (WebException ex)
@@ -100,7 +98,7 @@ namespace SmsApiNode
                     // The real HTTP status is used when available, with 500 as the fallback.
                     result.Err.Status = (int?)httpResponse?.StatusCode ?? 500;
                     result.Err.Code = webResponse.GetProperty("err").GetProperty("code").GetString();
-                    result.Err.Message = (string)webResponse.GetProperty("err").GetProperty("message").GetString();
+                    result.Err.Message = webResponse.GetProperty("err").GetProperty("message").GetString();
 
                 }
                 catch (Exception exeption)
