@@ -27,7 +27,7 @@ namespace SmsApiNode
             // Err is created up front so that every failure branch below can fill it in; only the
             // success path sets it back to null, so callers can test Err for null.
             response.Err = new Err();
-            var rt = "";
+            var json = "";
             var res = "";
             JsonElement data = default;
 
@@ -35,10 +35,10 @@ namespace SmsApiNode
             {
                 dynamic fullresponse;
 
-                var SmsCancel = new SmsCancel { id = apiRequest  };
+                var smsCancel = new SmsCancel { id = apiRequest  };
 
-                rt = JsonSerializer.Serialize(SmsCancel);
-                var bytes = Encoding.UTF8.GetBytes(rt);
+                json = JsonSerializer.Serialize(smsCancel);
+                var bytes = Encoding.UTF8.GetBytes(json);
 
                 // BaseUri is concatenated directly with the path, so it must end with its own
                 // slash.
@@ -55,9 +55,9 @@ namespace SmsApiNode
                 newStream.Close();
 
                 using (var dataStream = ((HttpWebResponse)webRequest.GetResponse()).GetResponseStream())
-                using (var readerReq = new StreamReader(dataStream))
+                using (var reader = new StreamReader(dataStream))
                 {
-                    res = readerReq.ReadToEnd();
+                    res = reader.ReadToEnd();
                 }
 
                 // Deserializing to dynamic yields a JsonElement at run time, so the property calls

@@ -44,8 +44,8 @@ namespace SmsApiNode
         dataStream.Close ();
 
         var apiResponse = (HttpWebResponse)request.GetResponse();
-        using (Stream streamReader = apiResponse.GetResponseStream()) {
-          using (StreamReader dataReader = new StreamReader(streamReader)) {
+        using (Stream responseStream = apiResponse.GetResponseStream()) {
+          using (StreamReader dataReader = new StreamReader(responseStream)) {
             responseFromServer = dataReader.ReadToEnd();
           }
         }
@@ -70,8 +70,8 @@ namespace SmsApiNode
         try {
           // A non-success HTTP status arrives as a WebException, and its error body is read from
           // the exception's response.
-          using (Stream streamReader = webException.Response.GetResponseStream()) {
-            using (StreamReader dataReader = new StreamReader(streamReader)) {
+          using (Stream responseStream = webException.Response.GetResponseStream()) {
+            using (StreamReader dataReader = new StreamReader(responseStream)) {
               responseFromServer = dataReader.ReadToEnd();
              }
            }

@@ -37,8 +37,8 @@ namespace SmsApiNode
 
             byte[] data;
             string result = "";
-            dynamic myPersons;
-            dynamic item_err;
+            dynamic parsedResponse;
+            dynamic parsedError;
             JsonElement senderData = default;
 
             try
@@ -66,29 +66,29 @@ namespace SmsApiNode
 
                 // Deserialize<object> yields a boxed JsonElement, and dynamic dispatch calls its
                 // methods at run time.
-                myPersons = JsonSerializer.Deserialize<object>(result);
+                parsedResponse = JsonSerializer.Deserialize<object>(result);
                 // A missing or null data property sends control to the err branch; if err is also
                 // absent, GetProperty throws and the outer catch reports status 500.
-                if (myPersons.TryGetProperty("data", out senderData) && senderData.ValueKind != JsonValueKind.Null)
+                if (parsedResponse.TryGetProperty("data", out senderData) && senderData.ValueKind != JsonValueKind.Null)
                 {
                     _response.Senders = new List<Sender>();
                     foreach (var item in senderData.GetProperty("list").EnumerateArray())
                     {
-                        var _item = new Sender
+                        var sender = new Sender
                         {
                             Title = item.GetProperty("title").GetString(),
                             Uuid = item.GetProperty("uuid").GetString(),
                             Status = item.GetProperty("status").GetInt16(),
                         };
-                        _response.Senders.Add(_item);
+                        _response.Senders.Add(sender);
                     }
                     _response.Err = null;
                 }
                 else
                 {
-                    _response.Err.Status = myPersons.GetProperty("err").GetProperty("status").GetInt16();
-                    _response.Err.Code = myPersons.GetProperty("err").GetProperty("code").GetString();
-                    _response.Err.Message = myPersons.GetProperty("err").GetProperty("message").GetString();
+                    _response.Err.Status = parsedResponse.GetProperty("err").GetProperty("status").GetInt16();
+                    _response.Err.Code = parsedResponse.GetProperty("err").GetProperty("code").GetString();
+                    _response.Err.Message = parsedResponse.GetProperty("err").GetProperty("message").GetString();
                 }
             }
             catch (System.Net.WebException wex)
@@ -104,14 +104,14 @@ namespace SmsApiNode
                             result = sr.ReadToEnd();
                         }
                     }
-                    item_err = JsonSerializer.Deserialize<object>(result);
+                    parsedError = JsonSerializer.Deserialize<object>(result);
 
                     HttpStatusCode? statusCode = (wex.Response as HttpWebResponse)?.StatusCode;
 
                     // Falls back to 500 when the response is not an HttpWebResponse.
                     _response.Err.Status = (statusCode != null) ? (int)statusCode : 500;
-                    _response.Err.Code = item_err.GetProperty("err").GetProperty("code").GetString();
-                    _response.Err.Message = item_err.GetProperty("err").GetProperty("message").GetString();
+                    _response.Err.Code = parsedError.GetProperty("err").GetProperty("code").GetString();
+                    _response.Err.Message = parsedError.GetProperty("err").GetProperty("message").GetString();
                 }
                 catch (Exception ex)
                 {

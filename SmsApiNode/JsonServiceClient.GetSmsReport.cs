@@ -117,7 +117,7 @@ namespace SmsApiNode
 
                 json = JsonSerializer.Serialize(sms);
 
-                var dataStream = Encoding.UTF8.GetBytes(json);
+                var requestBytes = Encoding.UTF8.GetBytes(json);
 
                 var httpWebRequest = (HttpWebRequest)WebRequest.Create(BaseUri + "sms/list");
                 httpWebRequest.Method = "POST";
@@ -131,7 +131,7 @@ namespace SmsApiNode
                 // The body must be written and the stream closed before GetResponse sends the
                 // request.
                 var stream = httpWebRequest.GetRequestStream();
-                stream.Write(dataStream, 0, dataStream.Length);
+                stream.Write(requestBytes, 0, requestBytes.Length);
                 stream.Close();
 
                 // GetResponse throws WebException for non-success HTTP status codes, so those
@@ -140,9 +140,9 @@ namespace SmsApiNode
 
                 using (var resultStream = httpResponse.GetResponseStream())
                 {
-                    using (var stremReader = new StreamReader(resultStream))
+                    using (var streamReader = new StreamReader(resultStream))
                     {
-                        responseBody = stremReader.ReadToEnd();
+                        responseBody = streamReader.ReadToEnd();
                     }
                 }
 
@@ -162,9 +162,9 @@ namespace SmsApiNode
 
                     var enumerator = list.EnumerateArray();
 
-                    var firstItem = enumerator.MoveNext();
+                    var hasItem = enumerator.MoveNext();
                     
-                    while (firstItem)
+                    while (hasItem)
                     {
                         var item = enumerator.Current;
 
@@ -213,7 +213,7 @@ namespace SmsApiNode
 
 
                         response.List.Add(reportItem);
-                        firstItem = enumerator.MoveNext();
+                        hasItem = enumerator.MoveNext();
                     }
 
                     // A null Err is how callers can tell success from failure.
@@ -236,9 +236,9 @@ namespace SmsApiNode
                     // resulting exception falls to the inner catch.
                     using (var resultStream = w.Response.GetResponseStream())
                     {
-                        using (var stremReader = new StreamReader(resultStream))
+                        using (var streamReader = new StreamReader(resultStream))
                         {
-                            responseBody = stremReader.ReadToEnd();
+                            responseBody = streamReader.ReadToEnd();
                         }
                     }
 

@@ -37,7 +37,7 @@ namespace SmsApiNode
                     pageSize = apiRequest.PageSize < 10 || apiRequest.PageSize > 1000 ? 1000 : apiRequest.PageSize
                 };
 
-                var dataStream = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(detail));
+                var requestBytes = Encoding.UTF8.GetBytes(JsonSerializer.Serialize(detail));
 
                 var httpWebRequest = (HttpWebRequest)WebRequest.Create(BaseUri + "sms/list-item");
                 httpWebRequest.Method = "POST";
@@ -46,7 +46,7 @@ namespace SmsApiNode
                 httpWebRequest.Timeout = timeOut;
 
                 var stream = httpWebRequest.GetRequestStream();
-                stream.Write(dataStream, 0, dataStream.Length);
+                stream.Write(requestBytes, 0, requestBytes.Length);
                 stream.Close();
 
                 using (var resultStream = ((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream())

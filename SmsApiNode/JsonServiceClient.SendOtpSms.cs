@@ -46,9 +46,9 @@ namespace SmsApiNode
                 serviceRequest.Headers.Add("Authorization", "Basic " + authorization);
                 serviceRequest.Timeout = timeOut;
                 // The body must be written and the stream closed before GetResponse is called.
-                var postData = serviceRequest.GetRequestStream();
-                postData.Write(buffer, 0, buffer.Length);
-                postData.Close();
+                var requestStream = serviceRequest.GetRequestStream();
+                requestStream.Write(buffer, 0, buffer.Length);
+                requestStream.Close();
 
                 string responseString;
                 // GetResponse throws WebException for non-success HTTP statuses, which sends
@@ -101,11 +101,11 @@ namespace SmsApiNode
                     result.Err.Message = webResponse.GetProperty("err").GetProperty("message").GetString();
 
                 }
-                catch (Exception exeption)
+                catch (Exception exception)
                 {
                     result.Err.Status = 500;
-                    result.Err.Code = exeption.Message;
-                    result.Err.Message = exeption.Message;
+                    result.Err.Code = exception.Message;
+                    result.Err.Message = exception.Message;
                 }
             }
             catch (Exception ex)

@@ -21,26 +21,26 @@ namespace SmsApiNode
         {
             // One response object serves every outcome; Err is created up front so the checks can
             // fill it, and success later sets it to null.
-            var SmsApiErrorhandling = new SendSingleSmsResponse();
-            SmsApiErrorhandling.Err = new Err();
+            var response = new SendSingleSmsResponse();
+            response.Err = new Err();
 
             #region Validations
             // The checks run in order and the first failure returns at once, so only one error is
             // ever reported.
             if (string.IsNullOrWhiteSpace(apiRequest.Content))
             {
-                SmsApiErrorhandling.Err.Status = 400;
-                SmsApiErrorhandling.Err.Code = "Sms içeriği boş olamaz.";
-                SmsApiErrorhandling.Err.Message = "Sms içeriği boş olamaz.";
-                return SmsApiErrorhandling;
+                response.Err.Status = 400;
+                response.Err.Code = "Sms içeriği boş olamaz.";
+                response.Err.Message = "Sms içeriği boş olamaz.";
+                return response;
             }
 
             if (apiRequest.Number == 0)
             {
-                SmsApiErrorhandling.Err.Status = 400;
-                SmsApiErrorhandling.Err.Code = "Bad Request!";
-                SmsApiErrorhandling.Err.Message = "Sms göndermek için en az 1 kişi olmalı!";
-                return SmsApiErrorhandling;
+                response.Err.Status = 400;
+                response.Err.Code = "Bad Request!";
+                response.Err.Message = "Sms göndermek için en az 1 kişi olmalı!";
+                return response;
             }
 
             // A Validity of 0 means unset and is later sent as 60; any other value must lie in
@@ -49,10 +49,10 @@ namespace SmsApiNode
             {
                 if (apiRequest.Validity < 60 || apiRequest.Validity > 1440)
                 {
-                    SmsApiErrorhandling.Err.Status = 400;
-                    SmsApiErrorhandling.Err.Code = "Bad Request!";
-                    SmsApiErrorhandling.Err.Message = "Validity 60 ile 1440 arasında değerler alabilir";
-                    return SmsApiErrorhandling;
+                    response.Err.Status = 400;
+                    response.Err.Code = "Bad Request!";
+                    response.Err.Message = "Validity 60 ile 1440 arasında değerler alabilir";
+                    return response;
                 }
             }
 
@@ -65,10 +65,10 @@ namespace SmsApiNode
 
             if (apiRequest.Title.Length < 5 || apiRequest.Title.Length > 50)
             {
-                SmsApiErrorhandling.Err.Status = 400;
-                SmsApiErrorhandling.Err.Code = "Bad Request!";
-                SmsApiErrorhandling.Err.Message = "Title 5 ile 50 karakter arası değerler alabilir";
-                return SmsApiErrorhandling;
+                response.Err.Status = 400;
+                response.Err.Code = "Bad Request!";
+                response.Err.Message = "Title 5 ile 50 karakter arası değerler alabilir";
+                return response;
             }
             #endregion
 
@@ -140,16 +140,16 @@ namespace SmsApiNode
                 // same body supplies the error fields.
                 if (jsonSmsObject.TryGetProperty("data", out jsonSmsObjectData) && jsonSmsObjectData.ValueKind != JsonValueKind.Null)
                 {
-                    SmsApiErrorhandling.PackageId = jsonSmsObjectData.GetProperty("pkgID").GetInt32();
-                    SmsApiErrorhandling.Err = null;
+                    response.PackageId = jsonSmsObjectData.GetProperty("pkgID").GetInt32();
+                    response.Err = null;
                 }
                 else
                 {
                     // In this branch the status comes from err.status in the body, not from the
                     // HTTP status code.
-                    SmsApiErrorhandling.Err.Status = jsonSmsObject.GetProperty("err").GetProperty("status").GetInt16();
-                    SmsApiErrorhandling.Err.Code = jsonSmsObject.GetProperty("err").GetProperty("code").GetString();
-                    SmsApiErrorhandling.Err.Message = jsonSmsObject.GetProperty("err").GetProperty("message").GetString();
+                    response.Err.Status = jsonSmsObject.GetProperty("err").GetProperty("status").GetInt16();
+                    response.Err.Code = jsonSmsObject.GetProperty("err").GetProperty("code").GetString();
+                    response.Err.Message = jsonSmsObject.GetProperty("err").GetProperty("message").GetString();
                 }
             }
             catch (WebException apiError)
@@ -164,32 +164,32 @@ namespace SmsApiNode
                         apiResult = sr.ReadToEnd();
                     }
 
-                    var jsonSmsOtpFailureResponse = JsonSerializer.Deserialize<dynamic>(apiResult);
+                    var jsonSmsFailureResponse = JsonSerializer.Deserialize<dynamic>(apiResult);
 
                     var apiErrorResponse = apiError.Response as HttpWebResponse;
                     // Status is taken from the HTTP reply when there is one, with 500 otherwise.
-                    SmsApiErrorhandling.Err.Status = apiErrorResponse != null ? (int) apiErrorResponse.StatusCode : 500;
-                    SmsApiErrorhandling.Err.Code = jsonSmsOtpFailureResponse.GetProperty("err").GetProperty("code").GetString();
-                    SmsApiErrorhandling.Err.Message = jsonSmsOtpFailureResponse.GetProperty("err").GetProperty("message").GetString();
+                    response.Err.Status = apiErrorResponse != null ? (int) apiErrorResponse.StatusCode : 500;
+                    response.Err.Code = jsonSmsFailureResponse.GetProperty("err").GetProperty("code").GetString();
+                    response.Err.Message = jsonSmsFailureResponse.GetProperty("err").GetProperty("message").GetString();
                 }
                 catch (Exception anException)
                 {
-                    SmsApiErrorhandling.Err.Status = 500;
-                    SmsApiErrorhandling.Err.Code = anException.Message;
-                    SmsApiErrorhandling.Err.Message = anException.Message;
+                    response.Err.Status = 500;
+                    response.Err.Code = anException.Message;
+                    response.Err.Message = anException.Message;
                 }
             }
             catch (Exception exJson)
             {
                 // This catch covers failures outside WebException, such as serialization errors or
                 // a success body that lacks data.pkgID or err.
-                SmsApiErrorhandling.Err.Status = 500;
-                SmsApiErrorhandling.Err.Code = exJson.Message;
-                SmsApiErrorhandling.Err.Message = exJson.Message;
+                response.Err.Status = 500;
+                response.Err.Code = exJson.Message;
+                response.Err.Message = exJson.Message;
             }
 
             // Callers can tell success by Err being null, with PackageId set.
-            return SmsApiErrorhandling;
+            return response;
         }
     }
 }
